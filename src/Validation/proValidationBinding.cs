@@ -566,7 +566,7 @@ namespace Prometheus.Binding.Validation
                         {
                             // Any failure is ignored; the visual state change above has already
                             // been made.
-                            element.SetValue(Validation.ErrorsProperty, null);
+                            element.SetValue(System.Windows.Controls.Validation.ErrorsProperty, null);
                         }
                         catch (Exception)
                         {
