@@ -861,11 +861,11 @@ namespace Prometheus.Binding.Core
 
             string firstPart = path.Substring(0, index);
 
-            // The path is re-read from the current object graph. If an intermediate property
-            // changed after subscribing, a different object is unsubscribed than the one
-            // subscribed.
-            object first = currentDataContext.GetProperty(firstPart);
+            // The object subscribed for the path remainder is taken first, as an intermediate
+            // property may have changed since; the current object graph is read otherwise.
             string endPart = path.Substring(index + 1);
+            object first = this.HandlingContext.FirstOrDefault(p => p.Value == endPart).Key
+                ?? currentDataContext.GetProperty(firstPart);
 
             this.UnbindPropertyChanged(first, endPart);
         }

@@ -115,11 +115,16 @@ namespace Prometheus.Binding.ReadOnly
             }
         }
 
+        /// <summary>
+        /// Set while the group refreshes this binding, so it does not refresh the group in turn.
+        /// </summary>
+        private bool isGroupUpdating;
+
         protected void SetTargetValueChanged(object dataValue)
         {
             this.InvokeTargetValueChanged(dataValue);
 
-            if (this.ProFormBase != null)
+            if (this.ProFormBase != null && !this.isGroupUpdating)
             {
                 // The list is copied with ToArray because UpdateTarget on other bindings can
                 // re-enter this method. The binding itself is skipped to avoid refreshing itself.
@@ -128,7 +133,16 @@ namespace Prometheus.Binding.ReadOnly
                 {
                     if (otherBinding != this)
                     {
-                        otherBinding.UpdateTarget();
+                        var other = (proReadOnlyBinding)otherBinding;
+                        other.isGroupUpdating = true;
+                        try
+                        {
+                            otherBinding.UpdateTarget();
+                        }
+                        finally
+                        {
+                            other.isGroupUpdating = false;
+                        }
                     }
                 }
             }

@@ -34,10 +34,10 @@ namespace Prometheus.Binding.ReadOnly.BaseConverters
         {
             if (value == EqualsTo)
                 return true;
-            // When exactly one side is null, an empty string on the other side still counts as
-            // equal; for example a null value with EqualsTo "" gives true.
+            // When exactly one side is null, only an empty string on the other side counts as
+            // equal; for example a null value with EqualsTo "" gives true, and with 0 gives false.
             if (value == null || EqualsTo == null)
-                return string.IsNullOrEmpty(value as string) == string.IsNullOrEmpty(EqualsTo as string);
+                return string.Empty.Equals(value ?? EqualsTo);
             // Otherwise both sides are compared by their ToString text, so the number 5 equals the
             // string "5".
             var result = (value.ToString() == EqualsTo.ToString());

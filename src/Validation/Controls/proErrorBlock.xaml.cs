@@ -16,6 +16,7 @@ namespace Prometheus.Binding.Validation.Controls
         {
             InitializeComponent();
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         public string BindingGroupName { get; set; }
@@ -51,6 +52,7 @@ namespace Prometheus.Binding.Validation.Controls
         }
 
         private bool _isLoaded;
+        private proValidationForm _boundControl;
         /// <summary>
         /// Form choice at load: BaseControl wins over BaseControlName, and the nearest ancestor
         /// form is used if neither is set. The cast at BaseControlName throws if the named element
@@ -69,11 +71,18 @@ namespace Prometheus.Binding.Validation.Controls
             BindToBaseControl(baseControl);
         }
 
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            _isLoaded = false;
+            UnbindToBaseControl(_boundControl);
+        }
+
         private void BindToBaseControl(proValidationForm baseControl)
         {
             if (baseControl != null)
             {
                 baseControl.FirstErrorChanged += FirstErrorChanged;
+                _boundControl = baseControl;
                 UpdateError(baseControl);
             }
         }
