@@ -13,7 +13,7 @@ namespace Prometheus.Binding.Core
         /// <summary>
         /// Gets the bindings whose form is this one
         /// </summary>
-        public IEnumerable<proBindingBase> GetjBindingByParentIsThis()
+        public IEnumerable<proBindingBase> GetBindingsByParentIsThis()
         {
             return proBindingBase.BoundControls.Keys.Where(b => b.ProFormBase == this);
         }
@@ -21,9 +21,9 @@ namespace Prometheus.Binding.Core
         /// <summary>
         /// Gets the bindings of this form that belong to the binding group
         /// </summary>
-        public IEnumerable<proBindingBase> GetjBindingByParentIsThisAndBindingGroup(string bindingGroup)
+        public IEnumerable<proBindingBase> GetBindingsByParentIsThisAndBindingGroup(string bindingGroup)
         {
-            return this.GetjBindingByParentIsThis().Where(b => b.BindingGroup == bindingGroup);
+            return this.GetBindingsByParentIsThis().Where(b => b.BindingGroup == bindingGroup);
         }
 
         /// <summary>

@@ -129,7 +129,7 @@ namespace Prometheus.Binding.ReadOnly
                 // The list is copied with ToArray because UpdateTarget on other bindings can
                 // re-enter this method. The binding itself is skipped to avoid refreshing itself.
                 foreach (var otherBinding in
-                    this.ProFormBase.GetjBindingByParentIsThisAndBindingGroup(this.BindingGroup).Where(b => b is proReadOnlyBinding && (((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.UpdateTargetWhenGroupFromData || ((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.Both)).ToArray())
+                    this.ProFormBase.GetBindingsByParentIsThisAndBindingGroup(this.BindingGroup).Where(b => b is proReadOnlyBinding && (((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.UpdateTargetWhenGroupFromData || ((proReadOnlyBinding)b).UpdateGroupMode == GroupUpdateMode.Both)).ToArray())
                 {
                     if (otherBinding != this)
                     {

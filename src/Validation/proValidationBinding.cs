@@ -112,7 +112,7 @@ namespace Prometheus.Binding.Validation
             {
                 // Taken once, so both passes see the same set of bindings even if updating changes
                 // the group.
-                var allInGroup = ProFormBase.GetjBindingByParentIsThisAndBindingGroup(BindingGroup).ToArray();
+                var allInGroup = ProFormBase.GetBindingsByParentIsThisAndBindingGroup(BindingGroup).ToArray();
 
                 if (UpdateGroupOnToData)
                 {

@@ -112,9 +112,9 @@ namespace Prometheus.Binding.Validation
             if (!string.IsNullOrEmpty(CustomError))
                 return CustomError;
             var bindingsList = bindingGroupName == null ?
-                GetjBindingByParentIsThis()
+                GetBindingsByParentIsThis()
                 :
-                GetjBindingByParentIsThisAndBindingGroup(bindingGroupName);
+                GetBindingsByParentIsThisAndBindingGroup(bindingGroupName);
             // Only results of type Error count; a binding whose first result is a Warning is
             // skipped, so a form showing only warnings is still valid.
             var validationExpression = bindingsList.Where(b => b is proValidationBinding)
@@ -161,11 +161,11 @@ namespace Prometheus.Binding.Validation
         public void Bind()
         {
             //Все привязки, которые не используются в данный момент, удаляются
-            foreach (var binding in GetjBindingByParentIsThis().ToArray())
+            foreach (var binding in GetBindingsByParentIsThis().ToArray())
                 if (!UIHelper.IsImplicitParent(binding.UIElement, this, true))
                     proBindingBase.BoundControls.Remove(binding);
             //Перебиндим все элементы
-            foreach (var binding in GetjBindingByParentIsThis())
+            foreach (var binding in GetBindingsByParentIsThis())
                 binding.Bind();
             //сообщаем об изменении первой ошибки
             InvokeFirstErrorChanged(EventArgs.Empty);
@@ -177,11 +177,11 @@ namespace Prometheus.Binding.Validation
         public void Bind(string bindingGroupName)
         {
             //Все привязки, которые не используются в данный момент, удаляются
-            foreach (var binding in GetjBindingByParentIsThisAndBindingGroup(bindingGroupName).ToArray())
+            foreach (var binding in GetBindingsByParentIsThisAndBindingGroup(bindingGroupName).ToArray())
                 if (!UIHelper.IsImplicitParent(binding.UIElement, this, true))
                     proBindingBase.BoundControls.Remove(binding);
             //Перебиндим все связанные с этой целью данные
-            foreach (var binding in GetjBindingByParentIsThisAndBindingGroup(bindingGroupName))
+            foreach (var binding in GetBindingsByParentIsThisAndBindingGroup(bindingGroupName))
                 binding.Bind();
             //сообщаем об изменении первой ошибки
             InvokeFirstErrorChanged(EventArgs.Empty);
@@ -221,7 +221,7 @@ namespace Prometheus.Binding.Validation
         {
             // Validates every validation binding; the loop does not stop at the first failure, so
             // every field gets its own error state.
-            foreach (var binding in GetjBindingByParentIsThis())
+            foreach (var binding in GetBindingsByParentIsThis())
                 ValidateElement(binding);
         }
         /// <summary>
@@ -229,7 +229,7 @@ namespace Prometheus.Binding.Validation
         /// </summary>
         public void Validate(string bindingGroupName)
         {
-            foreach (var binding in GetjBindingByParentIsThisAndBindingGroup(bindingGroupName))
+            foreach (var binding in GetBindingsByParentIsThisAndBindingGroup(bindingGroupName))
                 ValidateElement(binding);
         }
         /// <summary>
