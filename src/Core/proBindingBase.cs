@@ -362,14 +362,14 @@ namespace Prometheus.Binding.Core
 
         /// <summary>
         /// </summary>
-        /// <param name="isInitializaing">true</param>
+        /// <param name="isInitializing">true</param>
         /// <param name="setupForKeyUp">true</param>
-        private void SetupToKeyUpAndLostFocus(bool isInitializaing, bool setupForKeyUp = true)
+        private void SetupToKeyUpAndLostFocus(bool isInitializing, bool setupForKeyUp = true)
         {
             // OnFocusChanged mode passes false, so only LostFocus pushes values to the data.
             if (setupForKeyUp)
             {
-                if (isInitializaing)
+                if (isInitializing)
                 {
                     this.uiElement.KeyUp += this.Element_KeyUp;
                 }
@@ -379,7 +379,7 @@ namespace Prometheus.Binding.Core
                 }
             }
 
-            if (isInitializaing)
+            if (isInitializing)
             {
                 this.uiElement.LostFocus += this.Element_FocusChanged;
             }
@@ -428,10 +428,10 @@ namespace Prometheus.Binding.Core
         /// <param name="frameworkElement">
         /// элемент для которого установить обработчики 
         /// </param>
-        /// <param name="isInitializaing">
+        /// <param name="isInitializing">
         /// true если инициализируем, если false - деинициализируем
         /// </param>
-        private void ProcessInitializationForRegisteredControl(FrameworkElement frameworkElement, bool isInitializaing)
+        private void ProcessInitializationForRegisteredControl(FrameworkElement frameworkElement, bool isInitializing)
         {
             Type type = frameworkElement.GetType();
 
@@ -442,7 +442,7 @@ namespace Prometheus.Binding.Core
                 if (RegisteredControlsForBindingInitialization.ContainsKey(type))
                 {
                     Action<UIElement, bool, proBindingBase> action = RegisteredControlsForBindingInitialization[type];
-                    action.Invoke(frameworkElement, isInitializaing, this);
+                    action.Invoke(frameworkElement, isInitializing, this);
 
                     return;
                 }
@@ -630,7 +630,7 @@ namespace Prometheus.Binding.Core
 
         /// <summary>
         /// </summary>
-        /// <param name="type">The r.</param>
+        /// <param name="type">The element type.</param>
         /// <returns>
         /// </returns>
         private static string SearchForUIElementDefaultPropertyPath(Type type)
@@ -664,16 +664,16 @@ namespace Prometheus.Binding.Core
             // Fallback order: registered defaults, then UIHelper, then the ContentProperty
             // attribute, then the default indexer/member property.
             Type elementType = element.GetType();
-            string format = SearchForUIElementDefaultPropertyPath(elementType);
-            if (format != null)
+            string propertyPath = SearchForUIElementDefaultPropertyPath(elementType);
+            if (propertyPath != null)
             {
-                return format;
+                return propertyPath;
             }
 
-            format = UIHelper.GetDefaultElementPath(element);
-            if (format != null)
+            propertyPath = UIHelper.GetDefaultElementPath(element);
+            if (propertyPath != null)
             {
-                return format;
+                return propertyPath;
             }
 
             var contentProperty =

@@ -538,7 +538,7 @@ namespace Prometheus.Binding.Validation
         /// Holds a border's own brush while an error or warning is shown; the brush is restored and
         /// the entry removed when cleared.
         /// </summary>
-        internal static Dictionary<UIElement, Brush> BorderBrushCash = new Dictionary<UIElement, Brush>();
+        internal static Dictionary<UIElement, Brush> BorderBrushCache = new Dictionary<UIElement, Brush>();
         private static readonly Dictionary<Type, Action<UIElement, proValidationException>> RegisteredControlsToShowError = new Dictionary<Type, Action<UIElement, proValidationException>>(10);
         private static void RegisterShowErrorActions()
         {
@@ -625,18 +625,18 @@ namespace Prometheus.Binding.Validation
                         if (exception == null)
                         {
                             Brush b;
-                            if (BorderBrushCash.TryGetValue(element, out b))
+                            if (BorderBrushCache.TryGetValue(element, out b))
                             {
                                 border.BorderBrush = b;
-                                BorderBrushCash.Remove(element);
+                                BorderBrushCache.Remove(element);
                             }
                         }
                         else
                         {
                             // Saved only the first time, so a later warning or error does not
                             // overwrite the original brush with a coloured one.
-                            if (!BorderBrushCash.ContainsKey(element))
-                                BorderBrushCash.Add(element, border.BorderBrush);
+                            if (!BorderBrushCache.ContainsKey(element))
+                                BorderBrushCache.Add(element, border.BorderBrush);
                             border.BorderBrush = (exception.Type == proValidationResultType.Error) ? ErrorBorderBrush : WarningBorderBrush;
                         }
                     }

@@ -188,27 +188,27 @@ namespace Prometheus.Binding.Validation
         }
         #endregion
 
-        #region BindErrorf
+        #region BindError
 
         /// <summary>
         /// Tracks which bindings this form has subscribed to, so each is hooked at most once and
         /// unhooked only if it was hooked.
         /// </summary>
-        private readonly List<proValidationBinding> _bountElements = new List<proValidationBinding>(10);
+        private readonly List<proValidationBinding> _boundElements = new List<proValidationBinding>(10);
         internal void BindToElementError(proValidationBinding binding)
         {
             // The duplicate check keeps a binding from adding the handler twice, which would raise
             // FirstErrorChanged twice per change.
-            if (binding == null || _bountElements.Contains(binding)) return;
-            _bountElements.Add(binding);
+            if (binding == null || _boundElements.Contains(binding)) return;
+            _boundElements.Add(binding);
             binding.FirstErrorChanged += InvokeErrorsChanged;
         }
 
         internal void UnBindToElementError(proValidationBinding binding)
         {
             // Unhooking an unknown binding is a no-op, so repeated calls are harmless.
-            if (binding == null || !_bountElements.Contains(binding)) return;
-            _bountElements.Remove(binding);
+            if (binding == null || !_boundElements.Contains(binding)) return;
+            _boundElements.Remove(binding);
             binding.FirstErrorChanged -= InvokeErrorsChanged;
         }
         #endregion
