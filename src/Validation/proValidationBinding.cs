@@ -620,7 +620,7 @@ namespace Prometheus.Binding.Validation
                         ;
                     }
                 else
-                    lock ((element))
+                    lock (element)
                     {
                         if (exception == null)
                         {
@@ -741,8 +741,7 @@ namespace Prometheus.Binding.Validation
             var elErrorController = UIHelper.FindAncestor<proValidationForm>(uiElement);
             if (elErrorController != null)
             {
-                var formAsValid = (proValidationForm)elErrorController;
-                formAsValid.BindToElementError(this);
+                elErrorController.BindToElementError(this);
             }
             base.Bind();
 
@@ -756,8 +755,7 @@ namespace Prometheus.Binding.Validation
             var elErrorController = UIHelper.FindAncestor<proValidationForm>(uiElement);
             if (elErrorController != null)
             {
-                var formAsValid = (proValidationForm)elErrorController;
-                formAsValid.UnBindToElementError(this);
+                elErrorController.UnBindToElementError(this);
             }
 
             // The setter error is dropped before recomputing, so only IDataError and rule results

@@ -40,8 +40,7 @@ namespace Prometheus.Binding.ReadOnly.BaseConverters
                 return string.Empty.Equals(value ?? EqualsTo);
             // Otherwise both sides are compared by their ToString text, so the number 5 equals the
             // string "5".
-            var result = (value.ToString() == EqualsTo.ToString());
-            return result;
+            return value.ToString() == EqualsTo.ToString();
         }
 
         /// <summary>
